@@ -1,5 +1,4 @@
-// The host's part: builds the scene the editor would have saved, then runs frames from typed lines.
-// Each line: a number of frames, then the keys held through them and, if given, look=X,Y (mouse movement a frame).
+// The host's part: builds the scene the editor would have saved, then runs frames from typed lines (see README).
 using System;
 using System.Globalization;
 using System.Linq;

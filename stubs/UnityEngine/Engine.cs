@@ -1,29 +1,29 @@
-// Stand-in for the Unity engine (not the engine itself): the scene, the frame loop and its messages,
-// time, input, cursor, application and scene loading. The host (example/) builds scenes and runs frames.
+// Stand-in for the Unity engine, not the engine: scene, frames, messages, time, input; the host runs it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
     public static class Engine
     {
-        public static readonly List<GameObject> objects = new List<GameObject>();
-        static readonly HashSet<MonoBehaviour> awoken = new HashSet<MonoBehaviour>(), started = new HashSet<MonoBehaviour>();
+        public static readonly List<GameObject> objects = new();
+        static readonly HashSet<MonoBehaviour> awoken = new(), started = new();
 
         // One frame: pending scene load, physics, Start, then Update over the objects as they stood.
         public static void Tick(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            if (SceneManagement.SceneManager.pending is int scene)
+            if (SceneManager.pending is int scene)
             {
-                SceneManagement.SceneManager.pending = null;
+                SceneManager.pending = null;
                 objects.Clear();
                 awoken.Clear();
                 started.Clear();
                 Physics.contacts.Clear();
-                SceneManagement.SceneManager.scenes[scene]();
+                SceneManager.scenes[scene]();
                 foreach (var o in objects.Where(o => o.transform.parent == null).ToArray()) Wake(o);
             }
             Physics.Step();
@@ -31,8 +31,11 @@ namespace UnityEngine
             foreach (var b in behaviours)
                 if (b.gameObject.activeInHierarchy && started.Add(b)) Send(b, "Start");
             foreach (var b in behaviours) Send(b, "Update");
-            Input.last = new HashSet<KeyCode>(Input.held);
+            Input.last = new(Input.held);
         }
+
+        internal static T[] Active<T>() where T : Component =>
+            objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
 
         internal static void Wake(GameObject o)
         {
@@ -65,12 +68,11 @@ namespace UnityEngine
 
     public enum KeyCode { None, A, D, R, S, W, Space, Escape, LeftShift, Mouse0, Mouse1 }
 
-    // The host sets what is held this frame and the mouse movement.
     public static class Input
     {
-        public static HashSet<KeyCode> held = new HashSet<KeyCode>();
+        public static HashSet<KeyCode> held = new();
         public static float mouseX, mouseY;
-        internal static HashSet<KeyCode> last = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> last = new();
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !last.Contains(key);
@@ -83,7 +85,7 @@ namespace UnityEngine
             "Vertical" => Axis(KeyCode.W, KeyCode.S),
             "Mouse X" => mouseX,
             "Mouse Y" => mouseY,
-            _ => throw new ArgumentException(axisName),
+            _ => 0,
         };
         static float Axis(KeyCode plus, KeyCode minus) => (GetKey(plus) ? 1 : 0) - (GetKey(minus) ? 1 : 0);
     }
@@ -108,7 +110,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         // Scene-building methods by build index, filled by the host.
-        public static readonly List<Action> scenes = new List<Action>();
+        public static readonly List<Action> scenes = new();
         internal static int? pending;
         public static void LoadScene(int sceneBuildIndex) => pending = sceneBuildIndex;
     }

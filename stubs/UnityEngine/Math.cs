@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (not the engine itself): Vector3, Quaternion, Mathf and Random,
-// only as far as the game's scripts and the example use them. System.Numerics does the vector work.
+// Stand-in for the Unity engine, not the engine: vectors, Mathf and Random, by System.Numerics and System.Random.
 using N = System.Numerics;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (not the engine itself): game objects, components, transforms,
-// Instantiate and Resources.Load, in their plainest form. Camera draws nothing.
+// Stand-in for the Unity engine, not the engine: objects, components, transforms, Instantiate, Resources.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        // Copies the object with its children and components; references inside the original point to their copies.
+        // Copies children and components; references inside the original point to the copies.
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent)
         {
             var map = new Dictionary<object, object>();
@@ -44,7 +44,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public bool activeSelf { get; internal set; } = true;
         public readonly Transform transform;
-        internal readonly List<Component> components = new List<Component>();
+        internal readonly List<Component> components = new();
 
         public GameObject(string name)
         {
@@ -66,6 +66,8 @@ namespace UnityEngine
             bool was = activeSelf;
             activeSelf = value;
             if (value && !was) Engine.Wake(this);
+            // Contacts end when an object leaves the hierarchy's active part.
+            if (!value) Physics.contacts.RemoveWhere(c => !c.Item1.gameObject.activeInHierarchy || !c.Item2.gameObject.activeInHierarchy);
         }
         public static GameObject Find(string name) => Engine.objects.Find(o => o.name == name && o.activeInHierarchy);
     }
@@ -84,13 +86,12 @@ namespace UnityEngine
 
     public enum Space { World, Self }
 
-    // Local values under the parent; the world values are derived from them.
     public class Transform : Component
     {
         internal N.Vector3 lp, ls = N.Vector3.One;
         internal N.Quaternion lr = N.Quaternion.Identity;
         internal Transform p;
-        internal readonly List<Transform> kids = new List<Transform>();
+        internal readonly List<Transform> kids = new();
         const float Degree = Mathf.PI / 180;
 
         internal N.Vector3 Scale => p == null ? ls : p.Scale * ls;
@@ -112,8 +113,8 @@ namespace UnityEngine
         public Vector3 forward
         {
             get => N.Vector3.Transform(N.Vector3.UnitZ, Rot);
-            set => rotation = N.Quaternion.CreateFromYawPitchRoll(System.MathF.Atan2(value.x, value.z),
-                System.MathF.Atan2(-value.y, System.MathF.Sqrt(value.x * value.x + value.z * value.z)), 0);
+            set => rotation = N.Quaternion.CreateFromYawPitchRoll(MathF.Atan2(value.x, value.z),
+                MathF.Atan2(-value.y, MathF.Sqrt(value.x * value.x + value.z * value.z)), 0);
         }
         public Vector3 right => N.Vector3.Transform(N.Vector3.UnitX, Rot);
         public Vector3 eulerAngles
@@ -121,7 +122,7 @@ namespace UnityEngine
             get
             {
                 N.Vector3 f = forward, r = right, up = N.Vector3.Transform(N.Vector3.UnitY, Rot);
-                return new Vector3(Angle(System.MathF.Asin(System.Math.Clamp(-f.Y, -1, 1))), Angle(System.MathF.Atan2(f.X, f.Z)), Angle(System.MathF.Atan2(r.Y, up.Y)));
+                return new Vector3(Angle(MathF.Asin(Math.Clamp(-f.Y, -1, 1))), Angle(MathF.Atan2(f.X, f.Z)), Angle(MathF.Atan2(r.Y, up.Y)));
             }
             set => rotation = Euler(value.x, value.y, value.z);
         }
@@ -138,7 +139,7 @@ namespace UnityEngine
             parent?.kids.Add(this);
             position = pos;
             rotation = rot;
-            ls = parent == null ? scale : scale / parent.Scale;
+            ls = scale / (parent?.Scale ?? N.Vector3.One);
         }
         public Transform GetChild(int index) => kids[index];
         public int childCount => kids.Count;
@@ -150,7 +151,6 @@ namespace UnityEngine
 
     public static class Resources
     {
-        // The child named path of the root object "Resources".
         public static T Load<T>(string path) where T : Object =>
             Engine.objects.Find(o => o.name == "Resources" && o.transform.p == null)?.transform.kids.Find(k => k.gameObject.name == path)?.gameObject as T;
     }

@@ -1,7 +1,6 @@
-// Stand-in for the Unity engine (not the engine itself): physics in its plainest form. Colliders are
-// axis-aligned boxes as large as their lossy scale; rigidbodies fall and are pushed out of solid boxes.
+// Stand-in for the Unity engine, not the engine: physics with axis-aligned boxes as large as the lossy scale.
+using System;
 using System.Collections.Generic;
-using System.Linq;
 using N = System.Numerics;
 
 namespace UnityEngine
@@ -30,21 +29,19 @@ namespace UnityEngine
 
     public static class Physics
     {
-        internal static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
-
-        static Collider[] Colliders() =>
-            Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Collider>()).Where(c => c != null).ToArray();
+        internal static HashSet<(Collider, Collider)> contacts = new();
 
         internal static void Step()
         {
             float dt = Time.deltaTime;
-            foreach (var body in Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Rigidbody>()).Where(r => r != null).ToArray())
+            foreach (var body in Engine.Active<Rigidbody>())
             {
                 if (body.useGravity) body.velocity += new Vector3(0, -9.81f * dt, 0);
                 body.transform.position = body.transform.Pos + (N.Vector3)body.velocity * dt;
             }
-            var now = new HashSet<(Collider, Collider)>();
-            Collider[] all = Colliders();
+            var before = contacts;
+            contacts = new();
+            Collider[] all = Engine.Active<Collider>();
             for (int i = 0; i < all.Length; i++)
                 for (int j = i + 1; j < all.Length; j++)
                 {
@@ -53,8 +50,8 @@ namespace UnityEngine
                     if (body == null || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
                     N.Vector3 overlap = (N.Vector3.Abs(a.transform.Scale) + N.Vector3.Abs(b.transform.Scale)) / 2 - N.Vector3.Abs(a.transform.Pos - b.transform.Pos);
                     if (overlap.X <= 0 || overlap.Y <= 0 || overlap.Z <= 0) continue;
-                    now.Add((a, b));
-                    bool was = contacts.Contains((a, b));
+                    contacts.Add((a, b));
+                    bool was = before.Contains((a, b));
                     if (a.isTrigger || b.isTrigger)
                     {
                         if (!was)
@@ -71,9 +68,8 @@ namespace UnityEngine
                     body.velocity = (N.Vector3)body.velocity * (N.Vector3.One - axis);
                     Touch(a, b, was ? "OnCollisionStay" : "OnCollisionEnter");
                 }
-            foreach (var (a, b) in contacts)
-                if (!now.Contains((a, b)) && !a.isTrigger && !b.isTrigger) Touch(a, b, "OnCollisionExit");
-            contacts = now;
+            foreach (var (a, b) in before)
+                if (!contacts.Contains((a, b)) && !a.isTrigger && !b.isTrigger) Touch(a, b, "OnCollisionExit");
         }
 
         static void Touch(Collider a, Collider b, string message)
@@ -87,13 +83,13 @@ namespace UnityEngine
         {
             N.Vector3 o = origin, d = N.Vector3.Normalize(direction);
             var hits = new List<RaycastHit>();
-            foreach (var c in Colliders())
+            foreach (var c in Engine.Active<Collider>())
             {
                 N.Vector3 half = N.Vector3.Abs(c.transform.Scale) / 2, t1 = (c.transform.Pos - half - o) / d, t2 = (c.transform.Pos + half - o) / d;
                 N.Vector3 near = N.Vector3.Min(t1, t2), far = N.Vector3.Max(t1, t2);
-                float enter = System.MathF.Max(near.X, System.MathF.Max(near.Y, near.Z)), exit = System.MathF.Min(far.X, System.MathF.Min(far.Y, far.Z));
+                float enter = MathF.Max(near.X, MathF.Max(near.Y, near.Z)), exit = MathF.Min(far.X, MathF.Min(far.Y, far.Z));
                 if (enter <= 0 || enter > exit || enter > maxDistance) continue;
-                var normal = new N.Vector3(enter == near.X ? -System.MathF.Sign(d.X) : 0, enter == near.Y ? -System.MathF.Sign(d.Y) : 0, enter == near.Z ? -System.MathF.Sign(d.Z) : 0);
+                var normal = new N.Vector3(enter == near.X ? -MathF.Sign(d.X) : 0, enter == near.Y ? -MathF.Sign(d.Y) : 0, enter == near.Z ? -MathF.Sign(d.Z) : 0);
                 hits.Add(new RaycastHit { distance = enter, point = o + d * enter, normal = normal });
             }
             return hits.ToArray();
