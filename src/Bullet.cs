@@ -25,8 +25,7 @@ public class Bullet : MonoBehaviour
     }
     private void OnTriggerEnter(Collider other)
     {
-        // Any trigger contact returns the bullet, including while it is still growing before being
-        // shot.
-        pool.Put(transform);
+        // Only a shot bullet returns; one still growing stays with its owner.
+        if (hasShot) { pool.Put(transform); }
     }
 }

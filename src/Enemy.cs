@@ -19,7 +19,9 @@ public class Enemy : MonoBehaviour
     public float initialVolume;
     private void OnEnable()
     {
+        bulletPosi.parent = null;
         transform.localScale = new Vector3(2f, 2f, 2f);
+        bulletPosi.parent = transform;
         float a = transform.localScale.x / 2f;
         // This is pi times the radius cubed, without the 4/3 factor; the diameter formulas below
         // invert the same expression, so they stay consistent. Scale 2 gives radius 1 and a volume

@@ -113,6 +113,8 @@ public class GameTests
         Assert.Same(Find<Pool>("EnemyPool").transform, enemy.transform.parent);
         Assert.True(held.hasShot);
         Assert.Null(held.transform.parent);
+        Run(300);
+        Assert.Equal(1.2f, enemy.bulletPosi.localPosition.z, 3);
     }
 
     [Fact]
@@ -141,6 +143,7 @@ public class GameTests
     public void HeldButtonsGrowBulletsThatFlyToTheSpotOnRelease()
     {
         PlayerWeek9 player = Player;
+        FirstEnemy.transform.position = new Vector3(-1.55f, 1, 1);
         Run(30, KeyCode.Mouse0);
         Transform left = player.bulletLeft;
         Assert.Same(player.transform, left.parent);
