@@ -115,5 +115,3 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) => pending = sceneBuildIndex;
     }
 }
-
-namespace UnityEngine.Events { }
