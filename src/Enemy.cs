@@ -40,7 +40,7 @@ public class Enemy : MonoBehaviour
     {
         // Aiming the whole enemy also aims the spawn point and any bullet still parented to it.
         transform.forward = target.position - transform.position;
-        HPHundle();
+        HPHandle();
         if (isGeneratingBullet)
         {
             if (bullet.localScale.x < nextBulletDiameter)
@@ -93,7 +93,7 @@ public class Enemy : MonoBehaviour
         // Only strictly below zero triggers death; exactly zero HP leaves the enemy alive.
         if(hp < 0) { hp = 0; Dead(); }
     }
-    private void HPHundle()
+    private void HPHandle()
     {
         if (onHPChange)
         {

@@ -68,8 +68,8 @@ public class PlayerWeek9 : MonoBehaviour
         AimingRight();
         AimingSpot();
         UISystem();
-        EnergyHundle();
-        HPHundle();
+        EnergyHandle();
+        HPHandle();
     }
     public void HPChange(float amount)
     {
@@ -77,7 +77,7 @@ public class PlayerWeek9 : MonoBehaviour
         // Reaching below zero HP reloads the first scene rather than destroying the player.
         if(hp < 0f) { hp = 0; SceneManager.LoadScene(0); }
     }
-    private void HPHundle()
+    private void HPHandle()
     {
         if (onHPChange)
         {
@@ -97,7 +97,7 @@ public class PlayerWeek9 : MonoBehaviour
             mainCamera.transform.parent = transform;
         }
     }
-    private void EnergyHundle()
+    private void EnergyHandle()
     {
         // Energy refills at 1 per second only while neither button is held, capped at maxEnergy.
         if(Input.GetMouseButton(0) == false && Input.GetMouseButton(1) == false)
