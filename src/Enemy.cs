@@ -21,11 +21,11 @@ public class Enemy : MonoBehaviour
         bulletPosi.parent = null;
         transform.localScale = new Vector3(2f, 2f, 2f);
         bulletPosi.parent = transform;
-        float a = transform.localScale.x / 2f;
+        float radius = transform.localScale.x / 2f;
         // This is pi times the radius cubed, without the 4/3 factor; the diameter formulas below
         // invert the same expression, so they stay consistent. Scale 2 gives radius 1 and a volume
         // of pi.
-        initialVolume = Mathf.PI * a * a * a;
+        initialVolume = Mathf.PI * radius * radius * radius;
         hp = maxHP;
         isGeneratingBullet = false;
     }
