@@ -140,7 +140,7 @@ public class PlayerWeek9 : MonoBehaviour
             currentEnergy -= minBulletEnergy;
             bulletLeft = pool.Get(bulletPosiLeft.position, bulletPosiLeft.rotation, transform);
             bulletLeft.forward = spot.position - bulletLeft.position;
-            bulletLeftVolume = 0.008f;
+            bulletLeftVolume = minBulletEnergy;
             bulletLeft.localScale = new Vector3(0.2f, 0.2f, 0.2f);
         }
         // Comparing with the spawn point distinguishes a held bullet from none, since that is the
@@ -176,7 +176,7 @@ public class PlayerWeek9 : MonoBehaviour
             currentEnergy -= minBulletEnergy;
             bulletRight = pool.Get(bulletPosiRight.position, bulletPosiRight.rotation, transform);
             bulletRight.forward = spot.position - bulletRight.position;
-            bulletRightVolume = 0.008f;
+            bulletRightVolume = minBulletEnergy;
             bulletRight.localScale = new Vector3(0.2f, 0.2f, 0.2f);
         }
         if (Input.GetMouseButton(1) && bulletRight != bulletPosiRight)
